@@ -205,7 +205,7 @@ namespace RatingUpdaterWpf
                                     var rechnungen = GetBills(customerNr);
                                     watch.Stop();
                                     //add resulted duration to log
-                                    UpdateResultInformation.Add(GetFormattedDuration(watch) + " für " + rechnungen.Count() + " Rechnungen");
+                                    UpdateResultInformation.Add(GetFormattedDuration(watch) + " für " + rechnungen?.Count() + " Rechnungen");
                                     if (_internalSqlException == null)
                                     {
                                         // GetNewRatingName runs first and restarts the shared
