@@ -83,6 +83,8 @@ namespace RatingUpdaterWpf
                     _dbContext.Database.CommandTimeout = 300; //300s timeout
                     // Lets the reads proceed without waiting for other writers' locks, at the cost
                     // of possibly seeing uncommitted rows.
+                    // Opened here, the connection stays open, so every later read runs at this level.
+                    _dbContext.Database.Connection.Open();
                     _dbContext.Database.ExecuteSqlCommand("SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED;");
                 }
                 else
