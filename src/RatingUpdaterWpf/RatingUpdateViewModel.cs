@@ -71,8 +71,7 @@ namespace RatingUpdaterWpf
             DependencyManKey = ParameterService.GetFirstValueFromParamAsInt(parameter);
             UpdateCommand = new DelegateCommand(async (e) => await UpdateKundenRating());
 
-            DirectoryInfo workspace = null;
-            workspace = new DirectoryInfo(Directory.GetCurrentDirectory());
+            var workspace = new DirectoryInfo(Directory.GetCurrentDirectory());
             if (workspace.Exists)
             {
                 var netSqlConnectionStringBuilder = DsPathDecrypter.GetDataFromdspath(workspace.FullName);
